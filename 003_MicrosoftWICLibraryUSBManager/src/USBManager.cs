@@ -44,6 +44,7 @@ namespace Microsoft.WIC.Library.USBManager
 
 			// Runs after the WMI watcher starts, so a missing debug folder never stops real drive
 			// events.
+			CreateMonitorDirectory();
 			MonitorDirectory();
 		}
 
