@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.WIC.Library.USBManager.Extensions;
-using Microsoft.WIC.WindowsMaster.Common.Extensions;
+using Microsoft.WIC.USBScan.Service.Extensions;
 using Microsoft.WIC.WindowsMaster.Common.Interfaces;
 using Xunit;
 
@@ -38,7 +37,7 @@ namespace USBScan.Tests
             var serviceCollection = new ServiceCollection();
             serviceCollection.AddSingleton<FirstCheck>()
                 .AddSingleton<IServiceCollection>(serviceCollection)
-                .AddCommonService().AddUSBManagerService()
+                .AddUSBScanService()
                 .AddSingleton<LastCheck>();
             Ioc.Default.ConfigureServices(serviceCollection.BuildServiceProvider());
         }

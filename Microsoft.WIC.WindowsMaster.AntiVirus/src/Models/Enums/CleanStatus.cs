@@ -1,0 +1,11 @@
+namespace Microsoft.WIC.WindowsMaster.AntiVirus.Models.Enums
+{
+    public enum CleanStatus
+    {
+        Idle,
+        Cleaning,
+        CancelingClean,
+        CompletedClean,
+        CompletedCleanCanceled
+    }
+}
