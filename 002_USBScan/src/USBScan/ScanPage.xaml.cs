@@ -5,7 +5,7 @@ using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.WIC.WindowsMaster.AntiVirus.ViewModels;
 using Microsoft.WIC.Library.USBManager;
 using Microsoft.WIC.WindowsMaster.AntiVirus.Models.Enums;
@@ -205,7 +205,7 @@ namespace USBScan
         /// <param name="path">USB drive.</param>
         private void OnUSBDriveChanged(Microsoft.WIC.Library.USBManager.EventType eventType, string path)
         {
-            if (eventType == Microsoft.WIC.Library.USBManager.EventType.Insert)
+            if (eventType == Microsoft.WIC.Library.USBManager.EventType.Inserted)
             {
                 // check if  can start a new scan or not.
                 if (AntiVirusViewModel.ScanStatus != ScanStatus.Scanning && AntiVirusViewModel.ScanStatus != ScanStatus.CancelingScan &&
@@ -231,7 +231,7 @@ namespace USBScan
                     });
                 }
             }
-            else if (eventType == Microsoft.WIC.Library.USBManager.EventType.Remove)
+            else if (eventType == Microsoft.WIC.Library.USBManager.EventType.Removed)
             {
                 // reset view after USB is removed.
                 if (path == this.folderPath)

@@ -33,6 +33,36 @@ namespace Microsoft.WIC.Common
                 System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(m_wndProc));
         }
 
+        const uint WM_SIZE = 0x0005;
+        const uint WM_CLOSE = 0x0010;
+        const uint WM_COMMAND = 0x0111;
+        const uint WM_HOTKEY = 0x0312;
+
+        /// <summary>
+        /// Raises the window's events. WM_CLOSE stops here, so closing only hides the window; every
+        /// other message goes on to the original procedure.
+        /// </summary>
+        nint WndProc(nint hWnd, uint msg, nint wParam, nint lParam)
+        {
+            switch (msg)
+            {
+                case WM_CLOSE:
+                    Closing?.Invoke(this, EventArgs.Empty);
+                    return 0;
+                case WM_SIZE:
+                    Resizing?.Invoke(this, (int)wParam);
+                    break;
+                case WM_HOTKEY:
+                    Hotkey?.Invoke(this, (int)wParam);
+                    break;
+                case WM_COMMAND:
+                    // The low word is the menu item's id.
+                    Menu?.Invoke(this, (int)wParam & 0xFFFF);
+                    break;
+            }
+            return WindowNative.CallWindowProc(m_originalWndProc, hWnd, msg, wParam, lParam);
+        }
+
         public void HideWindow()
         {
             PInvoke.User32.ShowWindow(m_windowHandle, PInvoke.User32.WindowShowStyle.SW_HIDE);

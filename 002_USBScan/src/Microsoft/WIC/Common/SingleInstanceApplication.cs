@@ -2,6 +2,7 @@ using Microsoft.UI.Xaml;
 using PInvoke;
 using System;
 using System.Diagnostics;
+using System.Text;
 
 namespace Microsoft.WIC.Common
 {
@@ -28,12 +29,36 @@ namespace Microsoft.WIC.Common
         /// <returns>Order for app to keep running or exit</returns>
         protected bool CheckUniqueOrUnhide()
         {
-            // The executable path is read here but never passed to IterateWindows.
+            // The executable path is kept for IterateWindows, which looks for a window of this same
+            // program.
             var currentProcess = Process.GetCurrentProcess();
-            var fullPath = currentProcess.MainModule.FileName;
+            m_fullPath = currentProcess.MainModule.FileName;
             // EnumWindows stops early when the callback returns false and then returns false
             // itself, which makes the constructor exit.
             return User32.EnumWindows(IterateWindows, IntPtr.Zero);
+        }
+
+        const int GWL_STYLE = -16;
+        const long WS_OVERLAPPEDWINDOW = 0x00CF0000;
+
+        string m_fullPath = string.Empty;
+
+        /// <summary>
+        /// Called for each top-level window: a main window (caption, frame and system menu) of this
+        /// same program is unhidden, and the walk stops there.
+        /// </summary>
+        bool IterateWindows(IntPtr hwnd, IntPtr lParam)
+        {
+            var fileName = new StringBuilder(1024);
+            WindowNative.GetModuleFileNameExW(WindowNative.GetProcessHandleFromHwnd(hwnd), IntPtr.Zero, fileName, fileName.Capacity);
+            var style = (long)WindowNative.GetWindowLongPtr(hwnd, GWL_STYLE);
+            if (string.Equals(fileName.ToString(), m_fullPath, StringComparison.OrdinalIgnoreCase) &&
+                (style & WS_OVERLAPPEDWINDOW) == WS_OVERLAPPEDWINDOW)
+            {
+                User32.ShowWindow(hwnd, User32.WindowShowStyle.SW_SHOW);
+                return false;
+            }
+            return true;
         }
     }
 }
