@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -52,9 +53,9 @@ namespace USBScan.Tests
 
         /// <summary>
         /// Runs the update check through AddUSBScanService against a feed that offers the given
-        /// version, or against nothing when it is null.
+        /// version (from the app's own AppTelemetry), or against nothing when it is null.
         /// </summary>
-        private static async Task<(Client, AppTelemetry)> Check(System.Func<AppTelemetry, string> feedVersion)
+        private static async Task<(Client, AppTelemetry)> Check(Func<AppTelemetry, string> feedVersion)
         {
             var port = FreePort();
             Client client = null;
