@@ -51,10 +51,12 @@ namespace Defender
         {
             var detections = new List<Detection>();
             var options = new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true };
+            var overlap = _signatures.Max(x => x.Marker.Length) - 1;
+            var buffer = new byte[(1 << 20) + overlap];
             foreach (var path in Directory.EnumerateFiles(folder, "*", options))
             {
                 progress.Report(path);
-                detections.AddRange(FindSignatures(path).Select(x => new Detection(x.Name, x.Severity, path)));
+                detections.AddRange(FindSignatures(path, buffer, overlap).Select(x => new Detection(x.Name, x.Severity, path)));
             }
             return detections;
         }
@@ -68,14 +70,12 @@ namespace Defender
         }
 
         /// <summary>
-        /// Reads the file in blocks, keeping the end of each block so that a signature that spans
-        /// two blocks is still found.
+        /// Reads the file in blocks, keeping the last overlap bytes of each block so that a
+        /// signature that spans two blocks is still found.
         /// </summary>
-        private List<(string Name, string Severity, byte[] Marker)> FindSignatures(string path)
+        private List<(string Name, string Severity, byte[] Marker)> FindSignatures(string path, byte[] buffer, int overlap)
         {
             var found = new List<(string Name, string Severity, byte[] Marker)>();
-            var overlap = _signatures.Max(x => x.Marker.Length) - 1;
-            var buffer = new byte[(1 << 20) + overlap];
             using var stream = File.OpenRead(path);
             int kept = 0, read;
             while ((read = stream.Read(buffer, kept, buffer.Length - kept)) > 0)
