@@ -96,11 +96,13 @@ namespace Microsoft.WIC.Library.USBManager
 		private static IEnumerable<string> GetExternalDevices()
 		{
 			// return all root directories of external devices.
-			var ikkeBuiltinMediatype = new ManagementObjectSearcher("select * from Win32_DiskDrive").Get().Cast<ManagementObject>()
+			using var searcher = new ManagementObjectSearcher("select * from Win32_DiskDrive");
+			using var drives = searcher.Get();
+			var ikkeBuiltinMediatype = drives.Cast<ManagementObject>()
 				.Where(drive => IsExternalDrive(drive))
 				.SelectMany(drive => drive.GetRelated("Win32_DiskPartition").Cast<ManagementObject>())
 				.SelectMany(o => o.GetRelated("Win32_LogicalDisk").Cast<ManagementObject>())
-				.Select(i => Convert.ToString(i["Name"]) + "\\");
+				.Select(i => Convert.ToString(i["Name"]) + "\\").ToList();
 
 			return ikkeBuiltinMediatype;
 		}

@@ -34,14 +34,18 @@ namespace System.Management
 		public ManagementObjectCollection GetRelated(string relatedClass) => new ManagementObjectCollection();
 	}
 
-	public class ManagementObjectCollection : IEnumerable
+	public class ManagementObjectCollection : IEnumerable, IDisposable
 	{
 		private readonly List<ManagementObject> _objects = new List<ManagementObject>();
 
 		public IEnumerator GetEnumerator() => _objects.GetEnumerator();
+
+		public void Dispose()
+		{
+		}
 	}
 
-	public class ManagementObjectSearcher
+	public class ManagementObjectSearcher : IDisposable
 	{
 		public ManagementObjectSearcher(string queryString)
 		{
@@ -51,6 +55,10 @@ namespace System.Management
 		/// Without WMI the query finds nothing.
 		/// </summary>
 		public ManagementObjectCollection Get() => new ManagementObjectCollection();
+
+		public void Dispose()
+		{
+		}
 	}
 
 	public class WqlEventQuery

@@ -514,7 +514,7 @@ namespace USBScan
         }
 
         /// <summary>
-        /// start scan action (debug usage only)
+        /// start scan action: scans the last inserted USB drive.
         /// </summary>
         private void startScan_Click(object sender, RoutedEventArgs e)
         {
@@ -522,7 +522,7 @@ namespace USBScan
             {
                 timer.Stop();
             }
-            string path = "C:\\Users\\testuser\\Desktop";
+            string path = this.USBManager.GetLastUsbDrivePath();
             this.scanUsb(path);
         }
 
@@ -534,7 +534,7 @@ namespace USBScan
         {
             // Explorer is opened on folderPath, the drive that was last scanned. The switch
             // afterwards logs the click under action "3" for the result views only.
-            Process.Start(new ProcessStartInfo("explorer.exe", this.folderPath));
+            Process.Start(new ProcessStartInfo("explorer.exe", this.folderPath))?.Dispose();
             switch (this.ActiveView)
             {
                 case ViewType.ScanCompletedClean:
@@ -618,7 +618,7 @@ namespace USBScan
             string url = "https://forms.office.com/r/FEEDBACK_FORM_ID";
             // The link is opened through "cmd /c start", with CreateNoWindow set so that no
             // console window flashes.
-            Process.Start(new ProcessStartInfo("cmd", $"/c start {url}") { CreateNoWindow = true });
+            Process.Start(new ProcessStartInfo("cmd", $"/c start {url}") { CreateNoWindow = true })?.Dispose();
 
             this.TelemetryClient.TrackEvent(this.ActiveView.ToString(), new string[] { "antivirus_result_click", "4" });
         }
