@@ -98,19 +98,17 @@ namespace Microsoft.WIC.Library.USBManager
 			// return all root directories of external devices.
 			using var searcher = new ManagementObjectSearcher("select * from Win32_DiskDrive");
 			using var drives = searcher.Get();
-			var ikkeBuiltinMediatype = drives.Cast<ManagementObject>()
+			return drives.Cast<ManagementObject>()
 				.Where(drive => IsExternalDrive(drive))
 				.SelectMany(drive => drive.GetRelated("Win32_DiskPartition").Cast<ManagementObject>())
 				.SelectMany(o => o.GetRelated("Win32_LogicalDisk").Cast<ManagementObject>())
 				.Select(i => Convert.ToString(i["Name"]) + "\\").ToList();
-
-			return ikkeBuiltinMediatype;
 		}
 
 		public static bool IsExternalDrive(ManagementObject managementObject)
 		{
 			// Disks with no MediaType string count as built in.
-			if (managementObject.Properties["MediaType"].Value is string mediaType && mediaType != null)
+			if (managementObject.Properties["MediaType"].Value is string mediaType)
 			{
 				if (mediaType.Contains("external", StringComparison.InvariantCultureIgnoreCase) ||
 					mediaType.Contains("removable", StringComparison.InvariantCultureIgnoreCase))

@@ -56,8 +56,7 @@ namespace USBScan
             m_window.Title = "U盘查杀";
             // Initialize runs on every registered IInitializable. A false result means a startup
             // service failed, so only the error page is shown.
-            if (!Microsoft.WIC.WindowsMaster.Common.Extensions.CommonExtensions.IocRunAll<
-                Microsoft.WIC.WindowsMaster.Common.Interfaces.IInitializable>(x => x.Initialize()))
+            if (!CommonExtensions.IocRunAll<IInitializable>(x => x.Initialize()))
             {
                 // With no custom title bar, the system title bar stays usable on this small error
                 // window.

@@ -153,7 +153,7 @@ namespace USBScan
         protected override void OnNavigatedTo(Microsoft.UI.Xaml.Navigation.NavigationEventArgs e)
         {
             // the window was shown for an inserted USB drive, so scan the current drive.
-            if (e.Parameter is bool && (bool)e.Parameter == true)
+            if (e.Parameter is true)
             {
                 this.CheckCurrentUsbDrive();
             }
@@ -256,9 +256,9 @@ namespace USBScan
             // on this drive.
             this.folderPath = path;
             this.AntiVirusViewModel.CustomScanPath = path;
-            // The nullable int 2 is passed to the view model's scan command. Its meaning is
-            // defined by AntiVirusViewModel.
-            this.AntiVirusViewModel.ScanStartCommand.Execute((int?)2);
+            // The scan type 2 is passed to the view model's scan command. Its meaning is defined by
+            // AntiVirusViewModel.
+            this.AntiVirusViewModel.ScanStartCommand.Execute(2);
         }
 
         /// <summary>
@@ -464,12 +464,12 @@ namespace USBScan
 
         private void ActiveViewTrack(ScanStatus status, CleanStatus cleanStatus)
         {
-            int? statusInt = (int)status;
+            int statusInt = (int)status;
             // Interlocked.Exchange stores the new value and returns the old one, so the telemetry
             // below runs only when the status actually changes. Bindings re-evaluate
             // getButtonVisibility once per button for every update, and the same status arrives
             // many times in a row.
-            if (Interlocked.Exchange(ref this.LastScanStatusIntValue, statusInt.Value) != statusInt)
+            if (Interlocked.Exchange(ref this.LastScanStatusIntValue, statusInt) != statusInt)
             {
                 if (status == ScanStatus.Scanning)
                 {
@@ -493,8 +493,8 @@ namespace USBScan
                 }
             }
 
-            int? cleanStatusInt = (int)cleanStatus;
-            if (Interlocked.Exchange(ref this.LastCleanStatusIntValue, cleanStatusInt.Value) != cleanStatusInt)
+            int cleanStatusInt = (int)cleanStatus;
+            if (Interlocked.Exchange(ref this.LastCleanStatusIntValue, cleanStatusInt) != cleanStatusInt)
             {
                 if (cleanStatus == CleanStatus.Cleaning)
                 {
