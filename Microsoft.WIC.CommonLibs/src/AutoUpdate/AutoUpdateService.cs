@@ -43,7 +43,7 @@ namespace Microsoft.WIC.CommonLibs.AutoUpdate
                 }
                 if (await _updateClient.ConfirmUpdate(feed.Title, feed.Description))
                 {
-                    Process.Start(new ProcessStartInfo(feed.Url) { UseShellExecute = true });
+                    Process.Start(new ProcessStartInfo(feed.Url) { UseShellExecute = true })?.Dispose();
                 }
             }
             catch (Exception e)
